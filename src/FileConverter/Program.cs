@@ -196,8 +196,8 @@ namespace V1toV2ZoneConverter
  
             SaveFile<List<ZoneBase>> outSave = new SaveFile<List<ZoneBase>>(zonesOut);
             string dir   = Path.GetDirectoryName(filePath);
-            string base0 = Path.GetFileNameWithoutExtension(filePath);
-            string outPath = Path.Combine(dir, base0 + "_v2.json");
+            string baseName = Path.GetFileNameWithoutExtension(filePath);
+            string outPath = Path.Combine(dir, baseName + "_v2.json");
             string outText = JsonConvert.SerializeObject(outSave, Formatting.Indented);
             File.WriteAllText(outPath, outText);
 
