@@ -77,15 +77,15 @@ namespace V1toV2ZoneConverter
                     string cMsgExit = (string)circle["CustomMessageExit"] ?? "";
                     string cIcon    = (string)circle["CustomIcon"] ?? "";
 
-                    string xDays = "Monday Tuesday Wednesday Thursday Friday Saturday Sunday";
-                    int xStart   = 0;
-                    int xEnd     = 24;
+                    string days = "Monday Tuesday Wednesday Thursday Friday Saturday Sunday";
+                    int startHour = 0;
+                    int endHour   = 24;
                     JToken zs = circle["ZoneSchedule"];
                     if (zs != null)
                     {
-                        xDays  = (string)zs["Days"] ?? xDays;
-                        xStart = (int)(zs["StartHour"] ?? 0);
-                        xEnd   = (int)(zs["EndHour"]   ?? 24);
+                        days      = (string)zs["Days"] ?? days;
+                        startHour = (int)(zs["StartHour"] ?? 0);
+                        endHour   = (int)(zs["EndHour"]   ?? 24);
                     }
 
                     ZoneBase zb = new ZoneBase();
@@ -101,9 +101,9 @@ namespace V1toV2ZoneConverter
                     zb.customMessageExit  = cMsgExit;
                     zb.customIcon         = ResolveIcon(cIcon);
  
-                    zb.days      = xDays;
-                    zb.startHour = xStart;
-                    zb.endHour   = xEnd;
+                    zb.days      = days;
+                    zb.startHour = startHour;
+                    zb.endHour   = endHour;
 
                     zb.zoneAlpha = alpha;
                     zb.zoneRed   = r;
@@ -140,15 +140,15 @@ namespace V1toV2ZoneConverter
                     string cMsgExit = (string)poly["CustomMessageExit"]  ?? "";
                     string cIcon    = (string)poly["CustomIcon"]         ?? "";
 
-                    string xDays = "Monday Tuesday Wednesday Thursday Friday Saturday Sunday";
-                    int xStart   = 0;
-                    int xEnd     = 24;
+                    string days = "Monday Tuesday Wednesday Thursday Friday Saturday Sunday";
+                    int startHour = 0;
+                    int endHour   = 24;
                     JToken zs = poly["ZoneSchedule"];
                     if (zs != null)
                     {
-                        xDays  = (string)zs["Days"] ?? xDays;
-                        xStart = (int)(zs["StartHour"] ?? 0);
-                        xEnd   = (int)(zs["EndHour"]   ?? 24);
+                        days      = (string)zs["Days"] ?? days;
+                        startHour = (int)(zs["StartHour"] ?? 0);
+                        endHour   = (int)(zs["EndHour"]   ?? 24);
                     }
 
                     List<float[]> verts = new List<float[]>();
@@ -178,9 +178,9 @@ namespace V1toV2ZoneConverter
                     zb.customMessageExit  = cMsgExit;
                     zb.customIcon         = ResolveIcon(cIcon);
 
-                    zb.days      = xDays;
-                    zb.startHour = xStart;
-                    zb.endHour   = xEnd;
+                    zb.days      = days;
+                    zb.startHour = startHour;
+                    zb.endHour   = endHour;
 
                     zb.zoneAlpha = alpha;
                     zb.zoneRed   = r;
